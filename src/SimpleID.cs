@@ -5,7 +5,7 @@ using UnityEngine.Networking;
 
 public class SimpleID : MonoBehaviour
 {
-    private string webAppUrl = "https://script.google.com/macros/s/YOUR_SCRIPT_ID/exec";
+    public string webAppUrl = "https://script.google.com/macros/s/YOUR_SCRIPT_ID/exec";
 
     public void Create(string displayName, string password, int score, string rank)
     {
