@@ -28,7 +28,7 @@ public class DataOptions
 
         foreach (var entry in entries)
         {
-            string[] parts = entry.Trim('[', ']').Split(':');
+            string[] parts = entry.Trim('[', ']').Split(new[] { ':' }, 2);
             if (parts.Length == 2)
             {
                 string key = parts[0].Trim();

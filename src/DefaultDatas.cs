@@ -33,7 +33,7 @@ public class DefaultDatas : MonoBehaviour
     public void CreateButton()
     {
         var simpleID = FindFirstObjectByType<SimpleID>();
-        if (displaynameField == null || passwordField == null)
+        if (displaynameField == null || passwordField == null || string.IsNullOrEmpty(displaynameField.text) || string.IsNullOrEmpty(passwordField.text))
         {
             log.text += "Error. The display name is either identical or empty, and the password is empty.\n";
             return;
@@ -43,6 +43,8 @@ public class DefaultDatas : MonoBehaviour
             simpleID.Create(displaynameField.text, passwordField.text, score, rank);
             log.text += "Success. Created a SIMPLE ID\n";
             idForm.SetActive(false);
+            data.add(path, "new-user", $"{displaynameField.text}/{score}");
+            data.add(path, "value", "1");
             data.add(path, "create-id", "1");
             data.add(path, "how-to-play", "1");
             data.add(path, "audio-size", "0.2");

@@ -57,11 +57,13 @@ public class GameControlManager : MonoBehaviour
 
     public void RestartButton()
     {
+        Time.timeScale = 1f;
         SceneManager.LoadScene(1);
     }
 
     public void GameExitButton()
     {
+        Time.timeScale = 1f;
         SceneManager.LoadScene(0);
     }
 }

@@ -385,9 +385,10 @@ public class GameManager : MonoBehaviour
                 continue;
             }
 
+            float waitStart = Time.realtimeSinceStartup;
             yield return new WaitForSecondsRealtime(0.01f);
             
-            gameTime -= 0.01f;
+            gameTime -= Time.realtimeSinceStartup - waitStart;
             
             if (gameTime < 0)
             {
@@ -402,7 +403,10 @@ public class GameManager : MonoBehaviour
     {
         Debug.Log("Game Over");
         isStart = false;
-        dof.active = true;
+        if (dof != null)
+        {
+            dof.active = true;
+        }
         over.SetActive(true);
         string[] userInfo = data.load(path, "new-user").ToString().Split('/');
         resultText.text = $"{userInfo[0]}\n{score}\n{accurcy:f00}%";

@@ -40,7 +40,10 @@ public class SimpleZalmezaID : MonoBehaviour
         if (Directory.Exists(Path.GetDirectoryName(path)) && File.Exists(path))
         {
             idForm.SetActive(false);
-            dof.active = false;
+            if (dof != null)
+            {
+                dof.active = false;
+            }
         }
     }
 
@@ -50,6 +53,9 @@ public class SimpleZalmezaID : MonoBehaviour
         data.add(path, "value", "1");
         data.add(path, "score1", "0");
         idForm.SetActive(false);
-        dof.active = false;
+        if (dof != null)
+        {
+            dof.active = false;
+        }
     }
 }

@@ -83,15 +83,15 @@ public class GameTests : HomeFolder
         string next = game.nextValue;
         Key(true);
         Assert.Equal(100, game.score);
-        Assert.Equal(119.98, game.gameTime, 0.001);
+        Assert.Equal(120 - 2 / 60.0, game.gameTime, 0.001);
         Key(false);
         Key(false);
         Key(false);
         Assert.Equal(0, game.score);
-        Assert.Equal(89.92, game.gameTime, 0.001);
+        Assert.Equal(90 - 8 / 60.0, game.gameTime, 0.001);
         Key(true);
         Assert.Equal(100, game.score);
-        Assert.Equal(90.40, game.gameTime, 0.001);
+        Assert.Equal(90.5 - 10 / 60.0, game.gameTime, 0.001);
         Assert.Equal("SCORE / 100\nACCURACY / 40.00%", game.displayText.text);
         Color[] colours = game.content.transform.Cast<Transform>().Select(key => key.GetComponent<Image>().color).ToArray();
         Assert.Equal(new[] { game.successColor, game.failureColor, game.failureColor, game.failureColor, game.successColor }, colours.Take(5));
@@ -124,6 +124,10 @@ public class GameTests : HomeFolder
         Assert.Equal(1f, Time.timeScale);
         Key(true);
         Assert.Equal(1, game.keyCount);
+
+        Game.Run("Escape");
+        Game.Run("GameExitButton");
+        Assert.Equal(1f, Time.timeScale);
     }
 
     [Fact]
@@ -131,7 +135,7 @@ public class GameTests : HomeFolder
     {
         StartRound();
         Key(true);
-        Game.Run("wait 200");
+        Game.Run("wait 121");
         Assert.True(Shown("Over"));
         Assert.Equal("Ann\n100\n100%", game.resultText.text);
         Assert.Equal("100", data.load(path, "score1"));

@@ -25,17 +25,24 @@ public class SignUpTests : HomeFolder
         Assert.Equal(new[] { "create", "Ann", "pw", "0", "0" }, Assert.Single(webApp.rows));
         Assert.Contains("Google Sheets 요청 성공: create: Ann", output);
         Assert.Equal("Success. Created a SIMPLE ID\n", Find<Text>("Log").text);
-        Assert.Equal("[create-id:1],[how-to-play:1],[audio-size:0.2],[window-mode:0]", File.ReadAllText(path));
+        Assert.Equal("[new-user:Ann/0],[value:1],[create-id:1],[how-to-play:1],[audio-size:0.2],[window-mode:0]", File.ReadAllText(path));
         Assert.False(Shown("Id Form"));
         Assert.True(Shown("Help Form"));
+        Game.Run("wait 0");
+        Assert.Equal("Ann", Find<Text>("Name").text);
     }
 
     [Fact]
-    public void DifferentPasswordsPostNothing()
+    public void DifferentPasswordsOrAnEmptyNamePostNothing()
     {
         Game.webAppUrl = webApp.url;
         Assert.DoesNotContain("Sending", SignUp("pw", "pW"));
         Assert.Equal("Error. Password does not match.\n", Find<Text>("Log").text);
+        Assert.Empty(webApp.rows);
+        Assert.False(File.Exists(path));
+
+        Assert.DoesNotContain("Sending", SignUp("", ""));
+        Assert.Equal("Error. The display name is either identical or empty, and the password is empty.\n", Find<Text>("Log").text);
         Assert.Empty(webApp.rows);
         Assert.False(File.Exists(path));
     }

@@ -187,6 +187,7 @@ namespace UnityEngine
     public static class Time
     {
         public static float timeScale = 1f;
+        public static float realtimeSinceStartup { get; internal set; }
     }
 
     public class YieldInstruction
@@ -325,6 +326,7 @@ namespace UnityEngine
             objects.Clear();
             coroutines.Clear();
             Time.timeScale = 1f;
+            Time.realtimeSinceStartup = 0f;
             Application.hasQuit = false;
             buildScene(0);
         }
@@ -332,6 +334,7 @@ namespace UnityEngine
         public static void Frame(float seconds, params KeyCode[] keysDown)
         {
             Input.down.UnionWith(keysDown);
+            Time.realtimeSinceStartup += seconds;
             List<Coroutine> running = coroutines.ToList();
             foreach (MonoBehaviour behaviour in Live().Where(b => !b.started))
             {
