@@ -50,8 +50,7 @@ public class DataOptions
         }
 
         var entries = data.Select(kvp => $"[{kvp.Key}:{kvp.Value}]");
-        string finalData = string.Join(",", entries);
-        File.WriteAllText(path, finalData);
+        File.WriteAllText(path, string.Join(",", entries));
     }
 
     public void add(string path, string key, string value)

@@ -77,7 +77,7 @@ public class GameManager : MonoBehaviour
 
     void Start()
     {
-        string[] userInfo = data.load(path, "new-user").ToString().Split('/');
+        string[] userInfo = data.load(path, "new-user").Split('/');
         userText.text = userInfo[0];
         pauseUserText.text = userText.text;
 
@@ -213,7 +213,7 @@ public class GameManager : MonoBehaviour
     {
         accurcy = keyCount > 0 ? ((float)successKey / keyCount) * 100 : 100;
 
-        string[] userInfo = data.load(path, "new-user").ToString().Split('/');
+        string[] userInfo = data.load(path, "new-user").Split('/');
         userText.text = userInfo[0];
         displayText.text = $"SCORE / {score}\n" +
                $"ACCURACY / {accurcy:F2}%";
@@ -266,7 +266,7 @@ public class GameManager : MonoBehaviour
             Destroy(child.gameObject);
         }
         spawnedObjects.Clear();
-        foreach (char digitChar in currentValue.ToCharArray())
+        foreach (char digitChar in currentValue)
         {
             int number = int.Parse(digitChar.ToString());
             if (number >= 0 && number < keys.Length)
@@ -408,7 +408,7 @@ public class GameManager : MonoBehaviour
             dof.active = true;
         }
         over.SetActive(true);
-        string[] userInfo = data.load(path, "new-user").ToString().Split('/');
+        string[] userInfo = data.load(path, "new-user").Split('/');
         resultText.text = $"{userInfo[0]}\n{score}\n{accurcy:f00}%";
         SaveScore(score);
     }

@@ -15,8 +15,7 @@ public class MainBackground : MonoBehaviour
     {
         while (true)
         {
-            string randomNumbers = GenerateRandomNumbers(10000);
-            randomNumberText.text = randomNumbers;
+            randomNumberText.text = GenerateRandomNumbers(10000);
 
             yield return new WaitForSeconds(1);
         }

@@ -23,7 +23,7 @@ public class ShowUserData : MonoBehaviour
         }
 
         // 사용자 이름과 점수 업데이트
-        string[] userData = data.load(path, "new-user").ToString().Split('/');
+        string[] userData = data.load(path, "new-user").Split('/');
         if (userData.Length >= 2)
         {
             nameText.text = userData[0];

@@ -49,8 +49,7 @@ public class SimpleID : MonoBehaviour
 
     private string SerializeDictionaryToJson(Dictionary<string, string> dictionary)
     {
-        string json = JsonUtility.ToJson(new SerializableDictionary(dictionary));
-        return json;
+        return JsonUtility.ToJson(new SerializableDictionary(dictionary));
     }
 
     [System.Serializable]
