@@ -60,7 +60,7 @@ public class GameManager : MonoBehaviour
 
     [Header("Timer Settings")]
     public float gameTime = 120f;
-    private Animator cam;
+    private Animator cameraAnimator;
     [ReadOnly]
     public float targetTime;
 
@@ -129,7 +129,7 @@ public class GameManager : MonoBehaviour
 
     private void InitDisplay()
     {
-        cam = Camera.main.GetComponent<Animator>();
+        cameraAnimator = Camera.main.GetComponent<Animator>();
     }
 
     private void InitGameUI()
@@ -285,7 +285,7 @@ public class GameManager : MonoBehaviour
         {
             char inputChar = currentInputValue[0];
             keyCount++;
-            cam.SetTrigger("isPress");
+            cameraAnimator.SetTrigger("isPress");
 
             if (char.IsDigit(inputChar))
             {
@@ -415,8 +415,8 @@ public class GameManager : MonoBehaviour
 
     void SaveScore(int currentScore)
     {
-        int d = int.Parse(data.load(path, "value"));
-        data.add(path, $"score{d}", currentScore.ToString());
-        data.add(path, "value", (d+1).ToString());
+        int scoreIndex = int.Parse(data.load(path, "value"));
+        data.add(path, $"score{scoreIndex}", currentScore.ToString());
+        data.add(path, "value", (scoreIndex+1).ToString());
     }
 }
