@@ -14,7 +14,7 @@ public class GameControlManager : MonoBehaviour
     private int help;
     private int id;
     public Volume volume;
-    private DepthOfField dof;  // DepthOfField 추가
+    private DepthOfField dof;
 
     void Start()
     {

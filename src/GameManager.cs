@@ -254,7 +254,7 @@ public class GameManager : MonoBehaviour
             else
             {
                 Debug.LogWarning($"Animator at spawned object {i} is not properly set up or has no AnimatorController");
-                am[i] = null; // ? null 설정하여 나중에 null 검사
+                am[i] = null; // null 설정하여 나중에 null 검사
             }
         }
     }
