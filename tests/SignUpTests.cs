@@ -33,7 +33,7 @@ public class SignUpTests : HomeFolder
     }
 
     [Fact]
-    public void DifferentPasswordsOrAnEmptyNamePostNothing()
+    public void DifferentPasswordsOrAnEmptyPasswordPostNothing()
     {
         Game.webAppUrl = webApp.url;
         Assert.DoesNotContain("Sending", SignUp("pw", "pW"));
